@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+
+namespace ZalneVan.HTML
+{
+    /// <summary>
+    /// Html template.
+    /// </summary>
+    public class PageTemplate
+    {
+        public readonly Uri File;
+
+        /// Html source code.
+        public readonly Text Text;
+
+        /// <summary>
+        /// Html file.
+        /// </summary>
+        public PageTemplate(Uri file)
+        {
+            File = file;
+
+            Text = new Text(Util.FileLoad(File));
+            // Comments. !-- Comment -->
+            Text.Find("<!--", "-->", "Comment");
+
+            // LanguageResource <img src="HTML.ImageLanguage.png" />
+            Text.Find("<", "/", "LanguageResourceBegin");
+
+            // Page <a File="Navigation\Index.page.html">Page</a>
+            Text.Find("<", "/", "PageBegin");
+            Text.Find("=\"", "\"", "FileName");
+
+            // XmlTag <img src="Imgs/x.png"/>
+            Text.Find("<", ">", "XmlTag");
+            Text.Find("<", ">", "XmlTagPartial", "XmlTag");
+
+            // <tr class="Row_0" col-0> <tr class="Span_0_0">col-1</tr>
+            Text.Find("<", "\"_", "DivSpanRowSpanCol");
+            Text.Find("\">", "\"_", "DivSpanRowSpanColBegin", "DivSpanRowSpanCol");
+            Text.Find("_", "/", "DivSpanRowSpanColBegin", "DivSpanRowSpanCol");
+        }
+    }
+}
