@@ -209,14 +209,14 @@ namespace ZalneVan.HTML {
                     text = string.Format("{0} ({1})", ApplicationX.Instance.LanguageApi.Translate("Language"), config.Language) ;
                     data = config;
                     isCheckBox = false;
-                    image = Resource.BitmapImage(Resource.ImageEnum.LanguageConfig);
+                    image = Resource.BitmapImage(Resource.ImageEnum.ImageLanguage);
                 }
                 if (tree1.Value is PageConfiguration) {
                     PageConfiguration config = (PageConfiguration)tree1.Value;
                     text = config.NavigationTitle;
                     data = config;
                     isCheckBox = true;
-                    image = Resource.BitmapImage(Resource.ImageEnum.PageConfig);
+                    image = Resource.BitmapImage(Resource.ImageEnum.ImageFile);
                 }
                 TreeViewItem item = TreeViewUtil.Add(itemCollection, text, data, isCheckBox, image);
                 TreeViewUpdate(tree1, item.Items);
