@@ -116,7 +116,7 @@ namespace ZalneVan.HTML
         /// </summary>
         public static string ContainingFolder(Uri file)
         {
-            return Util.FolderToString(new Uri(file, "x").MakeRelativeUri(new Uri(file, "."))).Replace("file:///", null);
+            return Util.FolderToString(new Uri(file, "..").MakeRelativeUri(new Uri(file, "."))).Replace("file:///", null).TrimEnd('/');
         }
 
         /// <summary>
