@@ -11,7 +11,7 @@ namespace ZalneVan.HTML.Tests {
         public Website Website;
 
         public TestWebsite() {
-            Folder = new Uri(Path.Combine(Path.GetTempPath(), "ZalneVanTest" + Guid.NewGuid().ToString("N")) + "/");
+            Folder = new Uri(new Uri(Path.Combine(Path.GetTempPath(), "ZalneVanTest" + Guid.NewGuid().ToString("N")) + "/").AbsoluteUri);
             Directory.CreateDirectory(Folder.LocalPath);
             ConfigurationFile = ApplicationUtil.ConfigurationFile(Folder);
             ApplicationUtil.CreateConfigurationFile(ConfigurationFile);

@@ -197,7 +197,7 @@ namespace ZalneVan.HTML {
         }
 
         public static void CreateFolder(Uri folder) {
-            Directory.CreateDirectory(Util.FolderToString(folder));
+            Directory.CreateDirectory(folder.LocalPath);
         }
 
         public static string[] PageFileExtensionList() {

@@ -301,7 +301,7 @@ namespace ZalneVan.HTML
             Byte[] sourceData = sourceBinaryReader.ReadBytes((int)sourceStream.Length);
             sourceStream.Close();
 
-            Stream destStream = File.Create(Util.FileToString(destFile));
+            Stream destStream = File.Create(destFile.LocalPath);
             BinaryWriter destBinaryWriter = new BinaryWriter(destStream);
             destBinaryWriter.Write(sourceData);
             destStream.Close();
@@ -324,7 +324,7 @@ namespace ZalneVan.HTML
         /// </summary>
         public static void ResourceTextSave(string text, Uri destFile)
         {
-            StreamWriter stream = new StreamWriter(Util.FileToString(destFile), false, Encoding.Default);
+            StreamWriter stream = new StreamWriter(destFile.LocalPath, false, Encoding.Default);
             stream.Write(text);
             stream.Close();
         }
