@@ -44,6 +44,15 @@ namespace ZalneVan.HTML
             Text = new Text(Util.FileLoad(file));
             // Comments. !-- Comment -->
             Text.Find("<!--", "-->", "Comment");
+            // Body <body>Content</body>. Found first, so that the head's Finds skip the body.
+            Text.Find("<body>", "</body>", "Body");
+            // Head <title>Title</title> <link ... /> <meta ... /> <script ...></script>
+            Text.Find("<title>", "</title>", "HeadTitle");
+            Text.Find("<link", ">", "HeadLink");
+            Text.Find("<meta", ">", "HeadMeta");
+            Text.Find("<script", "</script>", "HeadScript");
+            // Aspx <%@ Page Language="C#" %>
+            Text.Find("<%@", "%>", "Aspx");
             // XmlTag <img src="Imgs/x.png"/>
             Text.Find("<", ">", "XmlTag");
             // XmlTag partial <meta name="Navigation" content="Left" />

@@ -24,6 +24,13 @@ namespace ZalneVan.HTML
             // Comments. !-- Comment -->
             Text.Find("<!--", "-->", "Comment");
 
+            // Head <title>Title</title> <link href="Style.css" /> <img src="x.png" /> url(x.png). Before Head, which adopts those in it.
+            Text.Find("<title>", "</title>", "HeadTitle");
+            Text.Find("href=\"", "\"", "Href");
+            Text.Find("src=\"", "\"", "Src");
+            Text.Find("url(", ")", "Url");
+            Text.Find("<head>", "</head>", "Head");
+
             // LanguageResource <img src="HTML.ImageLanguage.png" />
             Text.Find("<", "/", "LanguageResourceBegin");
 

@@ -1,0 +1,45 @@
+namespace ZalneVan.HTML.Tests {
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Reflection;
+    using Xunit;
+
+    public class BuildTest {
+        /// <summary>
+        /// ApplicationUtil.Build without its WPF progress bar: the two copies, then its private BuildPage.
+        /// </summary>
+        private static void Build(Website website) {
+            Uri configurationFile = website.ConfigurationFile;
+            Uri publishFolder = ApplicationUtil.PublishFolder(configurationFile);
+            Util.XCopy(ApplicationUtil.WebsiteFolder(configurationFile), publishFolder);
+            Util.XCopy(ApplicationUtil.TemplateFolder(configurationFile), publishFolder, new List<Uri> { ApplicationUtil.TemplateFile(configurationFile) });
+            MethodInfo buildPage = typeof(ApplicationUtil).GetMethod("BuildPage", BindingFlags.NonPublic | BindingFlags.Static);
+            buildPage.Invoke(null, new object[] { configurationFile, website.PageTemplate, website.TreeConfiguration });
+        }
+
+        [Fact]
+        public void BuildMergesEachPageIntoTheTemplate() {
+            using (TestWebsite test = new TestWebsite()) {
+                test.Write("Template/Index.html", "<html><head><title>T</title><link href=\"Style.css\" rel=\"stylesheet\" /></head><body>#Navigation# #Content#</body></html>");
+                test.Write("Template/Style.css", "body { }");
+                test.Write("Website/Index.html", "<html><head><title>Home page</title><meta name=\"description\" content=\"Home\" /></head><body><h1>Hello</h1></body></html>");
+                test.Write("Website/About/Index.html", "<html><head><title>About us</title></head><body><p>About</p></body></html>");
+                Build(test.Load());
+
+                string about = File.ReadAllText(new Uri(test.Folder, "Publish/About/Index.html").LocalPath);
+                Assert.Contains("<title>About us</title>", about);
+                Assert.Contains("<link href=\"../Style.css\" rel=\"stylesheet\" />", about);
+                Assert.Contains("<body><ul><li><a href=\"", about);
+                Assert.Contains("<li><a href=\"../Index.html\">", about);
+                Assert.EndsWith("</ul> <p>About</p></body></html>", about);
+                string home = File.ReadAllText(new Uri(test.Folder, "Publish/Index.html").LocalPath);
+                Assert.Contains("<title>Home page</title>", home);
+                Assert.Contains("<link href=\"Style.css\" rel=\"stylesheet\" />\t<meta name=\"description\" content=\"Home\" />\r\n</head>", home);
+                Assert.Contains("<li><a href=\"About/Index.html\">", home);
+                Assert.EndsWith("</ul> <h1>Hello</h1></body></html>", home);
+                Assert.True(File.Exists(new Uri(test.Folder, "Publish/Style.css").LocalPath));
+            }
+        }
+    }
+}
