@@ -32,6 +32,9 @@ namespace ZalneVan.HTML
             if (text == "FileX") result = "File:";
             if (text == "ImageX") result = "Image:";
             if (text == "VisibleX") result = "Visible:";
+            if (text == "MessageBox.Windows7Screenshot.Text") result = "Save the image copied to the clipboard (for example with the Snipping Tool) as a PNG file?";
+            if (text == "MessageBox.Windows7Screenshot.Title") result = "Windows 7 Screenshot";
+            if (text == "MessageBox.Windows7Screenshot.NoClipboard") result = "The clipboard holds no image.";
 
             return result;
         }
