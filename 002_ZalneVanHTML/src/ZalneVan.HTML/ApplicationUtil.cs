@@ -36,7 +36,7 @@ namespace ZalneVan.HTML {
         }
 
         public static string About() {
-            return ApplicationX.Instance.LanguageApi.Translate("About");
+            return ApplicationX.Instance.LanguageApi.Translate("VersionX");
         }
 
         public static Uri StartFile(Tree treeConfiguration) {
