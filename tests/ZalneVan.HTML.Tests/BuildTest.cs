@@ -25,7 +25,9 @@ namespace ZalneVan.HTML.Tests {
                 test.Write("Template/Style.css", "body { }");
                 test.Write("Website/Index.html", "<html><head><title>Home page</title><meta name=\"description\" content=\"Home\" /></head><body><h1>Hello</h1></body></html>");
                 test.Write("Website/About/Index.html", "<html><head><title>About us</title></head><body><p>About</p></body></html>");
-                Build(test.Load());
+                test.Write("Website/Contact/Index.html", "<html><head></head><body>Contact</body></html>");
+                Website website = test.Load();
+                Build(website);
 
                 string about = File.ReadAllText(new Uri(test.Folder, "Publish/About/Index.html").LocalPath);
                 Assert.Contains("<title>About us</title>", about);
@@ -39,6 +41,10 @@ namespace ZalneVan.HTML.Tests {
                 Assert.Contains("<li><a href=\"About/Index.html\">", home);
                 Assert.EndsWith("</ul> <h1>Hello</h1></body></html>", home);
                 Assert.True(File.Exists(new Uri(test.Folder, "Publish/Style.css").LocalPath));
+                Assert.Contains("<title>T</title>", File.ReadAllText(new Uri(test.Folder, "Publish/Contact/Index.html").LocalPath));
+                Uri startFile = ApplicationUtil.StartFile(website.TreeConfiguration);
+                Assert.StartsWith(new Uri(test.Folder, "Publish/").LocalPath, startFile.LocalPath);
+                Assert.EndsWith("Index.html", startFile.LocalPath);
             }
         }
     }
