@@ -15,9 +15,9 @@ namespace ZalneVan.HTML.Tests {
             Directory.CreateDirectory(Folder.LocalPath);
             ConfigurationFile = ApplicationUtil.ConfigurationFile(Folder);
             ApplicationUtil.CreateConfigurationFile(ConfigurationFile);
-            foreach (string folder in new[] { "Website", "Template", "Publish" }) {
-                Directory.CreateDirectory(Path.Combine(Folder.LocalPath, folder));
-            }
+            ApplicationUtil.CreateFolder(ApplicationUtil.WebsiteFolder(ConfigurationFile));
+            ApplicationUtil.CreateFolder(ApplicationUtil.TemplateFolder(ConfigurationFile));
+            ApplicationUtil.CreateFolder(ApplicationUtil.PublishFolder(ConfigurationFile));
         }
 
         public void Write(string fileRelative, string text) {
