@@ -62,6 +62,7 @@ namespace ZalneVan.HTML.Tests {
             Directory.CreateDirectory(new Uri(source, "Sub/").LocalPath);
             File.WriteAllText(new Uri(source, "Index.html").LocalPath, "<html>#Content#</html>");
             File.WriteAllBytes(new Uri(source, "Sub/Image.png").LocalPath, new byte[] { 0, 1, 2, 255 });
+            File.WriteAllText(Path.Combine(source.LocalPath, "Sub", "C++ #1.html"), "C++");
             Uri package = new Uri(folder, "Package.xml");
 
             Util.Package(source, package);

@@ -1,4 +1,5 @@
 namespace ZalneVan.HTML.Tests {
+    using System.IO;
     using System.Linq;
     using Xunit;
 
@@ -32,6 +33,18 @@ namespace ZalneVan.HTML.Tests {
                 tree = test.Website.TreeConfiguration;
                 Assert.IsType<LanguageConfiguration>(Node(tree, about).Owner.Value);
                 Assert.DoesNotContain(tree.ListAll, item => item.Value == home);
+            }
+        }
+
+        [Fact]
+        public void PageInAFolderNamedWithPlusAndHashIsFoundWithItsTitle() {
+            using (TestWebsite test = new TestWebsite()) {
+                test.Write("Template/Index.html", "<html><head></head><body>#Navigation# #Content#</body></html>");
+                Directory.CreateDirectory(Path.Combine(test.Folder.LocalPath, "Website", "C++ #1"));
+                File.WriteAllText(Path.Combine(test.Folder.LocalPath, "Website", "C++ #1", "Index.html"), "<html><head></head><body>C++</body></html>");
+                PageConfiguration config = test.Load().PageConfigurationList.Values.Single();
+                Assert.True(test.Website.PageList.ContainsKey(config.FileAbsolute));
+                Assert.Equal("C++ #1", config.NavigationTitle);
             }
         }
 

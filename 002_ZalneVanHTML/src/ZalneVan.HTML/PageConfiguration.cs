@@ -19,7 +19,7 @@ namespace ZalneVan.HTML {
 
         public Uri FileAbsolute {
             get {
-                return new Uri(ApplicationUtil.WebsiteFolder(this.Website.ConfigurationFile), Util.FileToString(FileRelative));
+                return new Uri(ApplicationUtil.WebsiteFolder(this.Website.ConfigurationFile), FileRelative);
             }
         }
 

@@ -246,7 +246,7 @@ namespace ZalneVan.HTML
             {
                 folder += Path.DirectorySeparatorChar;
             }
-            string result = Path.GetFullPath(new Uri(destFolder, relative).LocalPath);
+            string result = Path.GetFullPath(Path.Combine(folder, relative));
             Assert(result.StartsWith(folder, StringComparison.OrdinalIgnoreCase));
             return result;
         }
@@ -367,7 +367,7 @@ namespace ZalneVan.HTML
         public static string FileToString(Uri uri)
         {
             string result = uri.OriginalString;
-            result = HttpUtility.UrlDecode(result);
+            result = Uri.UnescapeDataString(result);
             return result;
         }
 
@@ -377,7 +377,7 @@ namespace ZalneVan.HTML
         public static string FolderToString(Uri uri)
         {
             string result = uri.OriginalString;
-            result = HttpUtility.UrlDecode(result);
+            result = Uri.UnescapeDataString(result);
             return result;
         }
     }
