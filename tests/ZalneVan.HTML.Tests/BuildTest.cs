@@ -2,6 +2,7 @@ namespace ZalneVan.HTML.Tests {
     using System;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
     using System.Reflection;
     using Xunit;
 
@@ -27,6 +28,9 @@ namespace ZalneVan.HTML.Tests {
                 test.Write("Website/About/Index.html", "<html><head><title>About us</title></head><body><p>About</p></body></html>");
                 test.Write("Website/Contact/Index.html", "<html><head></head><body>Contact</body></html>");
                 Website website = test.Load();
+                Page homePage = website.PageList.Values.Single(page => page.FileRelative.OriginalString == "Index.html");
+                Assert.Equal("Home page", homePage.HeadTitle);
+                Assert.Contains(homePage.Text.SelectListByName("XmlTag"), text => text.TextSourceOuter == "<h1>");
                 Build(website);
 
                 string about = File.ReadAllText(new Uri(test.Folder, "Publish/About/Index.html").LocalPath);

@@ -55,6 +55,7 @@ namespace ZalneVan.HTML
             Text.Find("<%@", "%>", "Aspx");
             // XmlTag <img src="Imgs/x.png"/>
             Text.Find("<", ">", "XmlTag");
+            Text.Find("<", ">", "XmlTag", "Body");
             // XmlTag partial <meta name="Navigation" content="Left" />
             Text.Find("<", ">", "XmlTagPartial", "XmlTag");
 
@@ -79,7 +80,7 @@ namespace ZalneVan.HTML
 
             // HeadTitle
             HeadTitle = "Default title";
-            foreach (Text text in Text.SelectListByName("XmlTagPartial"))
+            foreach (Text text in Text.SelectListByName("HeadTitle"))
             {
                 HeadTitle = text.TextSourceInner;
             }
