@@ -31,6 +31,10 @@ namespace ZalneVan.HTML.Tests {
                 Page homePage = website.PageList.Values.Single(page => page.FileRelative.OriginalString == "Index.html");
                 Assert.Equal("Home page", homePage.HeadTitle);
                 Assert.Contains(homePage.Text.SelectListByName("XmlTag"), text => text.TextSourceOuter == "<h1>");
+                test.Write("Template/Link.html", "<img src=\"HTML.ImageLanguage.png\" /><a File=\"Navigation\\Index.page.html\">Page</a>");
+                PageTemplate link = new PageTemplate(new Uri(test.Folder, "Template/Link.html"));
+                Assert.Equal("<img src=\"HTML.ImageLanguage.png\" /", link.Text.SelectListByName("LanguageResourceBegin").Single().TextSourceOuter);
+                Assert.Equal("<a File=\"Navigation\\Index.page.html\">Page</", link.Text.SelectListByName("PageBegin").Single().TextSourceOuter);
                 Build(website);
 
                 string about = File.ReadAllText(new Uri(test.Folder, "Publish/About/Index.html").LocalPath);

@@ -32,10 +32,10 @@ namespace ZalneVan.HTML
             Text.Find("<head>", "</head>", "Head");
 
             // LanguageResource <img src="HTML.ImageLanguage.png" />
-            Text.Find("<", "/", "LanguageResourceBegin");
+            Text.Find("<img", "/", "LanguageResourceBegin");
 
             // Page <a File="Navigation\Index.page.html">Page</a>
-            Text.Find("<", "/", "PageBegin");
+            Text.Find("<a ", "/", "PageBegin");
             Text.Find("=\"", "\"", "FileName");
 
             // XmlTag <img src="Imgs/x.png"/>
