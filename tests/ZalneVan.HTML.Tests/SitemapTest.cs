@@ -29,6 +29,11 @@ namespace ZalneVan.HTML.Tests {
                 Assert.Same(home, Node(tree, about).Owner.Value);
                 Assert.IsType<LanguageConfiguration>(Node(tree, home).Owner.Value);
 
+                about.IsEnabled = true;
+                tree = test.Website.TreePublish;
+                Assert.IsType<LanguageConfiguration>(Node(tree, about).Owner.Value);
+                Assert.DoesNotContain(tree.ListAll, item => item.Value == home);
+
                 home.IsExist = false;
                 tree = test.Website.TreeConfiguration;
                 Assert.IsType<LanguageConfiguration>(Node(tree, about).Owner.Value);

@@ -169,7 +169,7 @@ namespace ZalneVan.HTML {
                 if (isAdd) {
                     pageAndConfigurationCount++;
                     foreach (PageConfiguration ownerPageConfiguration in pageConfiguration.OwnerList) {
-                        TreeConfigurationAdd(result, ownerPageConfiguration);
+                        if (ownerPageConfiguration.IsEnabled || isConfiguration) { TreeConfigurationAdd(result, ownerPageConfiguration); }
                     }
                     TreeConfigurationAdd(result, pageConfiguration);
                 }
