@@ -23,7 +23,7 @@ namespace ZalneVan.HTML {
         }
 
         private void buttonHelp_Click(object sender, RoutedEventArgs e) {
-            grid.ColumnDefinitions.Add(columnDefinitionEdit);
+            if (!grid.ColumnDefinitions.Contains(columnDefinitionEdit)) { grid.ColumnDefinitions.Add(columnDefinitionEdit); }
         }
     }
 }
