@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Xml;
-using System.Web;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
