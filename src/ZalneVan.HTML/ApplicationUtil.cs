@@ -15,8 +15,8 @@ namespace ZalneVan.HTML {
     public static class ApplicationUtil {
 
         public static void PhotoCrop(System.Drawing.Image image) {
-            WindowPhotoCrop hmm = new WindowPhotoCrop();
-            hmm.ShowDialog();
+            WindowPhotoCrop windowPhotoCrop = new WindowPhotoCrop();
+            windowPhotoCrop.ShowDialog();
         }
 
         public static void PhotoCrop(Uri folder) {
