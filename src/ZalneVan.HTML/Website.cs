@@ -202,23 +202,23 @@ namespace ZalneVan.HTML {
             foreach (Tree tree1 in tree.List) {
                 string text = "None";
                 object data = null;
-                bool isCheckBox = false;
+                bool isEdit = false;
                 BitmapImage image = null;
                 if (tree1.Value is LanguageConfiguration) {
                     LanguageConfiguration config = (LanguageConfiguration)tree1.Value;
                     text = string.Format("{0} ({1})", ApplicationX.Instance.LanguageApi.Translate("Language"), config.Language) ;
                     data = config;
-                    isCheckBox = false;
+                    isEdit = false;
                     image = Resource.BitmapImage(Resource.ImageEnum.ImageLanguage);
                 }
                 if (tree1.Value is PageConfiguration) {
                     PageConfiguration config = (PageConfiguration)tree1.Value;
                     text = config.NavigationTitle;
                     data = config;
-                    isCheckBox = true;
+                    isEdit = true;
                     image = Resource.BitmapImage(Resource.ImageEnum.ImageFile);
                 }
-                TreeViewItem item = TreeViewUtil.Add(itemCollection, text, data, isCheckBox, image);
+                TreeViewItem item = TreeViewUtil.Add(itemCollection, text, data, isEdit, image);
                 TreeViewUpdate(tree1, item.Items);
             }
         }
