@@ -34,7 +34,7 @@ namespace ZalneVan.HTML {
             }
         }
 
-        static void New(Uri folder, Uri configurationFile) {
+        static void CreateReadme(Uri folder, Uri configurationFile) {
             // Create file Readme.html
             string configurationFolder = Util.ContainingFolder(configurationFile);
             string text = Util.ResourceTextLoad(Assembly, "Resource.NewWebsiteReadme.html");
@@ -69,7 +69,7 @@ namespace ZalneVan.HTML {
                         // Unpackage default template
                         Util.PackageExtract(Assembly, "Resource.NewWebsiteTemplateDefault.xml", templateFolder);
                         // Create readme
-                        New(folder, configurationFile);
+                        CreateReadme(folder, configurationFile);
                         // Create default website
                         Util.ResourceExtract(Assembly, "Resource.NewWebsiteIndex.html", new Uri(websiteFolder, "Index.html"));
                         // Done
