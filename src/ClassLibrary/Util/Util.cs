@@ -296,7 +296,7 @@ namespace ZalneVan.HTML
             Stream sourceStream = EmbeddedResourceStreamFindAssert(assembly, sourceEmbeddedResource);
             
             BinaryReader sourceBinaryReader = new BinaryReader(sourceStream);
-            Assert(sourceStream.Length < 2147483647);
+            Assert(sourceStream.Length < int.MaxValue);
             Byte[] sourceData = sourceBinaryReader.ReadBytes((int)sourceStream.Length);
             sourceStream.Close();
 
