@@ -83,15 +83,15 @@ namespace ZalneVan.HTML
                 bitmap.SetPixel(0, bitmap.Height - 3 - 1, pen.Color);
                 bitmap.SetPixel(0, bitmap.Height - 4 - 1, pen.Color);
 
-                graphics.DrawLine(pen, bitmap.Width - 1, 0, bitmap.Width - 1 + -4, 0);
-                graphics.DrawLine(pen, bitmap.Width - 1, 1, bitmap.Width - 1 + -2, 1);
-                graphics.DrawLine(pen, bitmap.Width - 1, 2, bitmap.Width - 1 + -1, 2);
+                graphics.DrawLine(pen, bitmap.Width - 1, 0, bitmap.Width - 1 - 4, 0);
+                graphics.DrawLine(pen, bitmap.Width - 1, 1, bitmap.Width - 1 - 2, 1);
+                graphics.DrawLine(pen, bitmap.Width - 1, 2, bitmap.Width - 1 - 1, 2);
                 bitmap.SetPixel(bitmap.Width - 1, 3, pen.Color);
                 bitmap.SetPixel(bitmap.Width - 1, 4, pen.Color);
 
-                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 1, bitmap.Width - 1 + -4, bitmap.Height - 1);
-                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 1 - 1, bitmap.Width - 1 + -2, bitmap.Height - 1 - 1);
-                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 2 - 1, bitmap.Width - 1 + -1, bitmap.Height - 2 - 1);
+                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 1, bitmap.Width - 1 - 4, bitmap.Height - 1);
+                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 1 - 1, bitmap.Width - 1 - 2, bitmap.Height - 1 - 1);
+                graphics.DrawLine(pen, bitmap.Width - 1, bitmap.Height - 2 - 1, bitmap.Width - 1 - 1, bitmap.Height - 2 - 1);
                 bitmap.SetPixel(bitmap.Width - 1, bitmap.Height - 3 - 1, pen.Color);
                 bitmap.SetPixel(bitmap.Width - 1, bitmap.Height - 4 - 1, pen.Color);
 
