@@ -44,7 +44,7 @@ namespace ZalneVan.HTML
         {
             get
             {
-                return string.Format("{0}", typeof(Util).Assembly.GetName().Version.ToString());
+                return typeof(Util).Assembly.GetName().Version.ToString();
             }
         }    
 
