@@ -270,7 +270,7 @@ namespace ZalneVan.HTML
         /// <param name="destFolder">Destination. Example: file:///C:/undo/Demo/</param>
         public static void PackageExtract(Assembly assembly, string sourceEmbeddedResource, Uri destFolder)
         {
-            Stream stream = EmbeddedResourceStreamFindAssert(assembly, sourceEmbeddedResource);
+            Stream stream = EmbeddedResourceStreamFind(assembly, sourceEmbeddedResource);
 
             XmlDocument xmlDocument = new XmlDocument();
             xmlDocument.XmlResolver = null;
@@ -281,7 +281,7 @@ namespace ZalneVan.HTML
         /// <summary>
         /// Find EmbeddedResource by name.
         /// </summary>
-        private static Stream EmbeddedResourceStreamFindAssert(Assembly assembly, string resourceName)
+        private static Stream EmbeddedResourceStreamFind(Assembly assembly, string resourceName)
         {
             // Example: Demo.Website1.Default.aspx
             Stream stream = assembly.GetManifestResourceStream(assembly.GetName().Name + "." + resourceName);
@@ -293,7 +293,7 @@ namespace ZalneVan.HTML
         /// </summary>
         public static void ResourceExtract(Assembly assembly, string sourceEmbeddedResource, Uri destFile)
         {
-            Stream sourceStream = EmbeddedResourceStreamFindAssert(assembly, sourceEmbeddedResource);
+            Stream sourceStream = EmbeddedResourceStreamFind(assembly, sourceEmbeddedResource);
             
             BinaryReader sourceBinaryReader = new BinaryReader(sourceStream);
             Assert(sourceStream.Length < int.MaxValue);
@@ -311,7 +311,7 @@ namespace ZalneVan.HTML
         /// </summary>
         public static string ResourceTextLoad(Assembly assembly, string sourceEmbeddedResource)
         {
-            Stream sourceStream = EmbeddedResourceStreamFindAssert(assembly, sourceEmbeddedResource);
+            Stream sourceStream = EmbeddedResourceStreamFind(assembly, sourceEmbeddedResource);
             StreamReader stream = new StreamReader(sourceStream);
             string result = stream.ReadToEnd();
             sourceStream.Close();
