@@ -36,7 +36,7 @@ namespace ZalneVan.HTML
                 int index = stackPanel.Children.IndexOf(this);
                 stackPanel.Children.RemoveAt(index);
                 stackPanel.Children.Insert(index, Label);
-                EditEventHandler editHandler = tTreeViewParameterDictionary[Tree].EditHandler;
+                EditEventHandler editHandler = tTreeViewParameterDictionary[TreeView].EditHandler;
                 if (editHandler != null)
                 {
                     editHandler(Label.Data, this.Text);

@@ -315,7 +315,7 @@ namespace ZalneVan.HTML
             /// <summary>
             /// TreeView.
             /// </summary>
-            public readonly TreeView Tree;
+            public readonly TreeView TreeView;
 
             /// <summary>
             /// Double event of lost focus. Fix.
@@ -329,7 +329,7 @@ namespace ZalneVan.HTML
                 : base()
             {
                 Label = treeItemLabel;
-                Tree = treeView;
+                TreeView = treeView;
                 // Start edit
                 EditStart();
             }
