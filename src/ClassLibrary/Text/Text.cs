@@ -61,11 +61,11 @@ namespace ZalneVan.HTML
         /// <summary>
         /// Create.
         /// </summary>
-        private Text(Text NodeOwner, int indexBeginSource, int indexEndSource, string textBegin, string textEnd, string findName)
+        private Text(Text owner, int indexBeginSource, int indexEndSource, string textBegin, string textEnd, string findName)
         {
             IndexBeginSource = indexBeginSource;
-            // Сначала поля owner и IndexEndSource, потому что в owner упорядоченный список детей
-            Owner = NodeOwner;
+            // IndexBeginSource before Owner, because the owner keeps its children sorted by it
+            Owner = owner;
             IndexEndSource = indexEndSource;
             FindName = findName;
 
